@@ -30,8 +30,8 @@ namespace FLListServerChecker
 
                     // Ending the server makes it exit, which the outside supervisor relies on to
                     // restart it.
-                    flSrvProcess.Kill();
-                    drWatsonProcess.Kill();
+                    flSrvProcess?.Kill();
+                    drWatsonProcess?.Kill();
                 }
 
                 // 10 seconds
@@ -78,7 +78,7 @@ namespace FLListServerChecker
             }
 
             // Returned only when no running process has the given name.
-            return new Process();
+            return null;
         }
     }
 }

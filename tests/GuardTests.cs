@@ -63,10 +63,11 @@ namespace FLListServerChecker.Tests
                 ReadLine(guard);
                 for (int crash = 0; crash < 2; crash++)
                 {
-                    server = Stub("FLServer");
+                    // The first crash report outlives a server that has already exited.
+                    server = crash == 0 ? null : Stub("FLServer");
                     report = Stub("dw15");
                     Assert.Equal("Closing Error Report window and FLServer.exe", ReadLine(guard));
-                    Assert.True(server.WaitForExit(5000));
+                    Assert.True(server?.WaitForExit(5000) ?? true);
                     Assert.True(report.WaitForExit(5000));
                 }
             }
